@@ -45,6 +45,7 @@ namespace UnityEngine
         {
             var map = new Dictionary<Object, Object>();
             GameObject copy = Engine.clone((GameObject)(Object)original, parent, map);
+            copy.name += "(Clone)";
             foreach (Component c in map.Values.OfType<Component>().Where(c => !(c is Transform)))
             {
                 Engine.remap(c, map);
@@ -55,7 +56,7 @@ namespace UnityEngine
         }
 
         public static T[] FindObjectsOfType<T>() where T : Object =>
-            Engine.objects.Where(g => g.activeInHierarchy).SelectMany(g => g.components.OfType<T>()).ToArray();
+            Engine.objects.Where(g => g.activeInHierarchy).SelectMany(g => g.components.Prepend<Object>(g)).OfType<T>().ToArray();
     }
 
     public class Component : Object
