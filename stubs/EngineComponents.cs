@@ -18,7 +18,6 @@ namespace UnityEngine
     {
         public Vector3 point;
         public Vector3 normal;
-        public float distance;
         public Collider collider;
     }
 
@@ -79,7 +78,7 @@ namespace UnityEngine
                 if (box.intersect(origin, direction, out float distance, out Vector3 normal) && distance <= maxDistance)
                 {
                     maxDistance = distance;
-                    hitInfo = new RaycastHit { point = origin + direction * distance, normal = normal, distance = distance, collider = box };
+                    hitInfo = new RaycastHit { point = origin + direction * distance, normal = normal, collider = box };
                     found = true;
                 }
             }
