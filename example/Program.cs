@@ -87,7 +87,7 @@ namespace Com.Norvotec.BioRunner
                 .Select(s => $"actor {s.Key}: {s.Value[(int)StatTypes.kills]} kills {s.Value[(int)StatTypes.deaths]} deaths")));
             Console.WriteLine("enemies  " + string.Join(", ", Object.FindObjectsOfType<Enemy>()
                 .Select(e => $"{e.transform.position} health {SceneBuilder.field<float>(e, "_currentHealth"):F1}")));
-            Console.WriteLine($"holes    {Object.FindObjectsOfType<GameObject>().Count(g => g.name == "BulletHole(Clone)")}");
+            Console.WriteLine($"holes    {SceneBuilder.bulletHoles()}");
         }
     }
 }

@@ -71,6 +71,9 @@ namespace Com.Norvotec.BioRunner
         public static PlayerController localPlayer() =>
             Object.FindObjectsOfType<PlayerController>().FirstOrDefault(p => p.photonView.IsMine);
 
+        public static int bulletHoles() =>
+            Object.FindObjectsOfType<GameObject>().Count(g => g.name == "BulletHole(Clone)");
+
         // reads a private field of a game object, for the printed state
         public static T field<T>(object target, string name) =>
             (T)target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(target);

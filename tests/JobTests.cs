@@ -28,11 +28,11 @@ namespace Com.Norvotec.BioRunner
         static Gun rifle => SceneBuilder.guns[0];
         static PlayerController me => SceneBuilder.localPlayer();
         static Weapon weapon => me.GetComponent<Weapon>();
-        static GameObject model => SceneBuilder.field<GameObject>(weapon, "currentWeapon");
+        static GameObject model => modelOf(weapon);
+        static GameObject remoteModel => modelOf(SceneBuilder.remotePlayer.GetComponent<Weapon>());
         static Vector3 velocity => me.GetComponent<Rigidbody>().velocity;
         static Transform hud(string path) => GameObject.Find("HUD").transform.Find(path);
         static Transform recoilCamera => me.transform.Find("Cameras/CameraRotation/CameraRecoil");
-        static int bulletHoles => Object.FindObjectsOfType<GameObject>().Count(g => g.name == "BulletHole(Clone)");
 
         public JobTests()
         {
@@ -79,6 +79,16 @@ namespace Com.Norvotec.BioRunner
             action();
             Console.SetOut(console);
             return log.ToString().Split('\n', StringSplitOptions.RemoveEmptyEntries).Select(float.Parse).ToArray();
+        }
+
+        static GameObject modelOf(Weapon w) => SceneBuilder.field<GameObject>(w, "currentWeapon");
+
+        // presses jump: the change of vertical speed, above 0 when the body is thrown up afresh
+        static float jump()
+        {
+            float before = velocity.y;
+            press(KeyCode.Space, 2);
+            return velocity.y - before;
         }
 
         static int stat(int actor, StatTypes stat) =>
@@ -129,14 +139,10 @@ namespace Com.Norvotec.BioRunner
         {
             press(KeyCode.Space, 10);
             Assert.True(me.transform.position.y > 2f);
-            float before = velocity.y;
-            press(KeyCode.Space, 2);
-            Assert.True(velocity.y > before);
-            before = velocity.y;
-            press(KeyCode.Space, 2);
-            Assert.True(velocity.y < before);
+            Assert.True(jump() > 0f);
+            Assert.True(jump() < 0f);
             run(400);
-            before = velocity.y;
+            float before = velocity.y;
             press(KeyCode.Space, 2);
             Assert.True(velocity.y > before + 10f);
         }
@@ -148,12 +154,8 @@ namespace Com.Norvotec.BioRunner
             press(KeyCode.Space, 10);
             press(KeyCode.E, 2);
             press(KeyCode.E, 2);
-            float before = velocity.y;
-            press(KeyCode.Space, 2);
-            Assert.True(velocity.y > before);
-            before = velocity.y;
-            press(KeyCode.Space, 2);
-            Assert.True(velocity.y < before);
+            Assert.True(jump() > 0f);
+            Assert.True(jump() < 0f);
         }
 
         [Fact]
@@ -243,7 +245,7 @@ namespace Com.Norvotec.BioRunner
             Assert.Equal("Pistol(Clone)", model.name);
             Assert.Same(me.weaponParent, model.transform.parent);
             Assert.True(model.GetComponent<Sway>().isMine);
-            Assert.False(SceneBuilder.field<GameObject>(SceneBuilder.remotePlayer.GetComponent<Weapon>(), "currentWeapon").GetComponent<Sway>().isMine);
+            Assert.False(remoteModel.GetComponent<Sway>().isMine);
             Assert.Equal(new[] { "12", "12", "Semi" }, new[] { "AmmoCount", "MagSize", "FireMode" }.Select(n => hud("Ammo/" + n).GetComponent<TextMeshProUGUI>().text));
         }
 
@@ -266,7 +268,7 @@ namespace Com.Norvotec.BioRunner
             Assert.Equal(1, remote.fromActor);
             Assert.Equal(1f, hud("HitMarker/hmImage").GetComponent<Image>().color.a);
             Assert.Same(rifle._gunshotAudio, weapon.sfx.clip);
-            Assert.Equal(0, bulletHoles);
+            Assert.Equal(0, SceneBuilder.bulletHoles());
             run(30);
             Assert.True(hud("HitMarker/hmImage").GetComponent<Image>().color.a < 0.5f);
         }
@@ -276,11 +278,11 @@ namespace Com.Norvotec.BioRunner
         {
             look(0f, -2f, 10);
             hold(1, KeyCode.Mouse0);
-            Assert.Equal(1, bulletHoles);
+            Assert.Equal(1, SceneBuilder.bulletHoles());
             run(240);
-            Assert.Equal(1, bulletHoles);
+            Assert.Equal(1, SceneBuilder.bulletHoles());
             run(20);
-            Assert.Equal(0, bulletHoles);
+            Assert.Equal(0, SceneBuilder.bulletHoles());
         }
 
         [Fact]
@@ -364,8 +366,7 @@ namespace Com.Norvotec.BioRunner
             Input.SetMouse(1f, 0f);
             run(40);
             Assert.Equal(357f, model.transform.localEulerAngles.y, 1);
-            Transform remoteModel = SceneBuilder.field<GameObject>(SceneBuilder.remotePlayer.GetComponent<Weapon>(), "currentWeapon").transform;
-            Assert.Equal(0f, remoteModel.localEulerAngles.y);
+            Assert.Equal(0f, remoteModel.transform.localEulerAngles.y);
             Input.Hold(KeyCode.Mouse1);
             run(40);
             Assert.Equal(359.4f, model.transform.localEulerAngles.y, 1);
