@@ -96,7 +96,7 @@ namespace Com.Norvotec.BioRunner
                 aim();
 				
 				// Firing
-				if(Input.GetKey(Controls.fireKey) && !_spectateWeapon)
+				if(Input.GetKey(Controls.fireKey) && !_spectateWeapon && !_isReloading)
 				{
                     _isFiring = true;
                     if (currentFireRate <= 0) 
@@ -119,14 +119,14 @@ namespace Com.Norvotec.BioRunner
                 // Reloading
                 if(Input.GetKeyDown(Controls.reloadKey)&& !_isReloading)
                 {
-                    StartCoroutine(reloadWeapon());
+                    StartCoroutine("reloadWeapon");
                 }
                 
                 if (currentFireRate > 0) currentFireRate -= Time.deltaTime * 100;
             }
 
             // Weapon Sway
-            currentWeapon.transform.localPosition = Vector3.Lerp(currentWeapon.transform.localPosition, Vector3.zero, Time.deltaTime * loadout[currentIndex]._returnSpeed *2);
+            if (currentWeapon != null) currentWeapon.transform.localPosition = Vector3.Lerp(currentWeapon.transform.localPosition, Vector3.zero, Time.deltaTime * loadout[currentIndex]._returnSpeed *2);
             
             if (photonView.IsMine)
             {
@@ -168,7 +168,11 @@ namespace Com.Norvotec.BioRunner
 
             if (currentWeapon != null)
             {
-                if (_isReloading) StopCoroutine("reloadWeapon");
+                if (_isReloading)
+                {
+                    StopCoroutine("reloadWeapon");
+                    _isReloading = false;
+                }
                 Destroy(currentWeapon);
             }
 
@@ -257,6 +261,7 @@ namespace Com.Norvotec.BioRunner
         [PunRPC]
         void fire() 
         {   
+            if (currentWeapon == null) return;
             Transform _povCam = transform.Find("Cameras/CameraRotation/CameraRecoil/POVCamera");
             // Aiming Raycast
             Vector3 _rayOrigin = Input.mousePosition;
@@ -283,10 +288,11 @@ namespace Com.Norvotec.BioRunner
             float _finalDamage = loadout[currentIndex].damage;
             
             // Critical
+            _critical = false;
             if (loadout[currentIndex]._critChance != 0)
             {
                 int rng = UnityEngine.Random.Range(0, 100);
-                if (rng >= 0 && rng <= loadout[currentIndex]._critChance)
+                if (rng >= 0 && rng < loadout[currentIndex]._critChance)
                 {
                     _critical = true;
                 }

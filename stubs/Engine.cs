@@ -175,10 +175,11 @@ namespace UnityEngine
 
         public Coroutine StartCoroutine(IEnumerator routine) => Engine.startRoutine(this, routine);
 
-        // as in the engine, this stops only coroutines that were started by name, and nothing here starts one by name
-        public void StopCoroutine(string methodName)
-        {
-        }
+        public Coroutine StartCoroutine(string methodName) =>
+            Engine.startRoutine(this, (IEnumerator)GetType().GetMethod(methodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).Invoke(this, null), methodName);
+
+        // as in the engine, this stops only the coroutines that were started by name
+        public void StopCoroutine(string methodName) => Engine.stopRoutines(this, methodName);
 
         public void Invoke(string methodName, float time) => Engine.invokes.Add((this, methodName, Time.time + time));
     }
@@ -187,6 +188,7 @@ namespace UnityEngine
     {
         internal MonoBehaviour owner;
         internal IEnumerator routine;
+        internal string name;
         internal float due;
         internal int frame;
     }
@@ -391,13 +393,15 @@ namespace UnityEngine
             m?.Invoke(b, BindingFlags.DoNotWrapExceptions, null, null, null);
         }
 
-        internal static Coroutine startRoutine(MonoBehaviour owner, IEnumerator routine)
+        internal static Coroutine startRoutine(MonoBehaviour owner, IEnumerator routine, string name = null)
         {
-            var c = new Coroutine { owner = owner, routine = routine };
+            var c = new Coroutine { owner = owner, routine = routine, name = name };
             routines.Add(c);
             step(c);
             return c;
         }
+
+        internal static void stopRoutines(MonoBehaviour owner, string name) => routines.RemoveAll(c => c.owner == owner && c.name == name);
 
         static void step(Coroutine c)
         {

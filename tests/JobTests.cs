@@ -17,9 +17,14 @@ namespace Com.Norvotec.BioRunner
     public class TakeDamageRecorder : MonoBehaviour
     {
         public int fromActor = -1;
+        public bool critical;
 
         [PunRPC]
-        void takeDamage(int player, float damage, bool critical) => fromActor = player;
+        void takeDamage(int player, float damage, bool critical)
+        {
+            fromActor = player;
+            this.critical = critical;
+        }
     }
 
     // the example's scene, driven by keys and mouse as the example drives it; one test a job, then the rules
@@ -247,6 +252,14 @@ namespace Com.Norvotec.BioRunner
             Assert.True(model.GetComponent<Sway>().isMine);
             Assert.False(remoteModel.GetComponent<Sway>().isMine);
             Assert.Equal(new[] { "12", "12", "Semi" }, new[] { "AmmoCount", "MagSize", "FireMode" }.Select(n => hud("Ammo/" + n).GetComponent<TextMeshProUGUI>().text));
+
+            // a late joiner's copy of a player whose equip it never received: no weapon until the next one
+            GameObject late = PhotonNetwork.Instantiate("Player", new Vector3(0, 1, -5), Quaternion.identity);
+            late.GetPhotonView().OwnerActorNr = 3;
+            run(2);
+            late.GetPhotonView().RPC("fire", RpcTarget.All);
+            late.GetPhotonView().RPC("equip", RpcTarget.All, 1);
+            Assert.Equal("Pistol(Clone)", modelOf(late.GetComponent<Weapon>()).name);
         }
 
         [Fact]
@@ -301,6 +314,15 @@ namespace Com.Norvotec.BioRunner
             Assert.Equal(12f, shot(), 3);
             rifle._critChance = 100f;
             Assert.Equal(24f, shot(), 3);
+
+            // a crit on a shot that hits nothing is not carried to the next shot
+            TakeDamageRecorder remote = SceneBuilder.remotePlayer.AddComponent<TakeDamageRecorder>();
+            look(0f, 3f, 10);
+            hold(1, KeyCode.Mouse0);
+            look(0f, -3f, 10);
+            rifle._critChance = 0f;
+            Assert.Equal(12f, shot(), 3);
+            Assert.False(remote.critical);
         }
 
         [Fact]
@@ -321,12 +343,22 @@ namespace Com.Norvotec.BioRunner
             hold(1, KeyCode.Mouse0);
             press(KeyCode.R, 1);
             Assert.False(model.activeSelf);
-            run(70);
+            hold(70, KeyCode.Mouse0);
             Assert.Equal(29, rifle.getAmmoCount());
             Assert.False(model.activeSelf);
             run(10);
             Assert.Equal(30, rifle.getAmmoCount());
             Assert.True(model.activeSelf);
+
+            // a switch cancels the reload, and the next one works
+            hold(1, KeyCode.Mouse0);
+            press(KeyCode.R, 1);
+            press(KeyCode.Alpha2, 1);
+            press(KeyCode.Alpha1, 1);
+            run(80);
+            Assert.Equal(29, rifle.getAmmoCount());
+            press(KeyCode.R, 80);
+            Assert.Equal(30, rifle.getAmmoCount());
         }
 
         [Fact]
