@@ -45,9 +45,9 @@ namespace Com.Norvotec.BioRunner
             if (isAiming)
             {
                 // calculate target rotation
-                Quaternion rotationXDown = Quaternion.AngleAxis(INTENSITY * ADS_INTENSITY_MULTIPLIER * xDiff, -Vector3.up);
-                Quaternion rotationXLeft = Quaternion.AngleAxis(INTENSITY * ADS_INTENSITY_MULTIPLIER * yDiff, Vector3.right);
-                Quaternion targetRotation = originRotation * rotationXDown * rotationXLeft;
+                Quaternion rotationX = Quaternion.AngleAxis(INTENSITY * ADS_INTENSITY_MULTIPLIER * xDiff, -Vector3.up);
+                Quaternion rotationY = Quaternion.AngleAxis(INTENSITY * ADS_INTENSITY_MULTIPLIER * yDiff, Vector3.right);
+                Quaternion targetRotation = originRotation * rotationX * rotationY;
 
                 // rotate towards target rotation
                 transform.localRotation = Quaternion.Lerp(transform.localRotation, targetRotation, Time.deltaTime * SMOOTH);
@@ -55,9 +55,9 @@ namespace Com.Norvotec.BioRunner
             else
             {
                 // calculate target rotation
-                Quaternion rotationXDown = Quaternion.AngleAxis(INTENSITY * xDiff, -Vector3.up);
-                Quaternion rotationXLeft = Quaternion.AngleAxis(INTENSITY * yDiff, Vector3.right);
-                Quaternion targetRotation = originRotation * rotationXDown * rotationXLeft;
+                Quaternion rotationX = Quaternion.AngleAxis(INTENSITY * xDiff, -Vector3.up);
+                Quaternion rotationY = Quaternion.AngleAxis(INTENSITY * yDiff, Vector3.right);
+                Quaternion targetRotation = originRotation * rotationX * rotationY;
 
                 // rotate towards target rotation
                 transform.localRotation = Quaternion.Lerp(transform.localRotation, targetRotation, Time.deltaTime * SMOOTH);
