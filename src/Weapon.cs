@@ -397,13 +397,9 @@ namespace Com.Norvotec.BioRunner
         public void refreshAmmo(TextMeshProUGUI ammoCount, TextMeshProUGUI magSize, TextMeshProUGUI fireMode)
         {   
             if (currentWeapon == null) return;
-            int mag = loadout[currentIndex].getAmmoCount();
-            int active = loadout[currentIndex].getMagSize();
-            string _firingMode = loadout[currentIndex].getFireMode();
-
-            ammoCount.text = mag.ToString();
-            magSize.text = active.ToString();
-            fireMode.text = _firingMode;
+            ammoCount.text = loadout[currentIndex].getAmmoCount().ToString();
+            magSize.text = loadout[currentIndex].getMagSize().ToString();
+            fireMode.text = loadout[currentIndex].getFireMode();
         }
     }
 }
