@@ -133,7 +133,7 @@ namespace Com.Norvotec.BioRunner
                 _uiAmmoCount = GameObject.Find("Ammo/AmmoCount").GetComponent<TextMeshProUGUI>();
                 _uiMagSize = GameObject.Find("Ammo/MagSize").GetComponent<TextMeshProUGUI>();
                 _uiFireMode = GameObject.Find("Ammo/FireMode").GetComponent<TextMeshProUGUI>();
-                _uiCrosshair = GameObject.Find("HUD").transform.Find("Crosshair").transform;
+                _uiCrosshair = GameObject.Find("HUD").transform.Find("Crosshair");
                 updateHealthBar();
             }
             
