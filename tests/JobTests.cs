@@ -102,7 +102,7 @@ namespace Com.Norvotec.BioRunner
         static bool near(Vector3 a, Vector3 b) => Vector3.Distance(a, b) < 0.01f;
 
         [Fact]
-        public void J1_mouse_turns_the_player_pitches_the_camera_and_the_weapon_follows()
+        public void mouse_turns_the_player_pitches_the_camera_and_the_weapon_follows()
         {
             look(1f, 0.5f, 10);
             Assert.Equal(16f, me.transform.rotation.eulerAngles.y, 2);
@@ -119,7 +119,7 @@ namespace Com.Norvotec.BioRunner
         }
 
         [Fact]
-        public void J2_walk_at_movement_speed_and_sprint_faster_with_a_wider_view_and_a_bobbing_weapon()
+        public void walk_at_movement_speed_and_sprint_faster_with_a_wider_view_and_a_bobbing_weapon()
         {
             Vector3 weaponOrigin = me.weaponParent.localPosition;
             hold(40, KeyCode.W);
@@ -140,7 +140,7 @@ namespace Com.Norvotec.BioRunner
         }
 
         [Fact]
-        public void J3_jump_then_one_air_jump_then_nothing_until_grounded()
+        public void jump_then_one_air_jump_then_nothing_until_grounded()
         {
             press(KeyCode.Space, 10);
             Assert.True(me.transform.position.y > 2f);
@@ -164,7 +164,7 @@ namespace Com.Norvotec.BioRunner
         }
 
         [Fact]
-        public void J4_lunge_throws_the_body_along_the_camera_then_waits_out_its_cooldown()
+        public void lunge_throws_the_body_along_the_camera_then_waits_out_its_cooldown()
         {
             look(1f, 0f, 20);
             press(KeyCode.Q, 3);
@@ -179,7 +179,7 @@ namespace Com.Norvotec.BioRunner
         }
 
         [Fact]
-        public void J5_swing_ties_a_spring_and_a_rope_to_the_wall_and_the_key_again_lets_go()
+        public void swing_ties_a_spring_and_a_rope_to_the_wall_and_the_key_again_lets_go()
         {
             press(KeyCode.E, 2);
             SpringJoint joint = me.GetComponent<SpringJoint>();
@@ -208,7 +208,7 @@ namespace Com.Norvotec.BioRunner
         }
 
         [Fact]
-        public void J6_damage_lowers_the_health_bar_and_a_remote_kill_respawns_and_counts()
+        public void damage_lowers_the_health_bar_and_a_remote_kill_respawns_and_counts()
         {
             press(KeyCode.U, 60);
             Assert.Equal(0.75f, hud("Health/HealthBar").localScale.x, 3);
@@ -232,7 +232,7 @@ namespace Com.Norvotec.BioRunner
         }
 
         [Fact]
-        public void J7_a_shot_enemy_loses_health_and_is_destroyed_at_zero()
+        public void a_shot_enemy_loses_health_and_is_destroyed_at_zero()
         {
             press(KeyCode.P, 2);
             Enemy enemy = Object.FindObjectsOfType<Enemy>().Single();
@@ -243,7 +243,7 @@ namespace Com.Norvotec.BioRunner
         }
 
         [Fact]
-        public void J8_number_keys_equip_the_loadout_and_the_hud_shows_the_gun()
+        public void number_keys_equip_the_loadout_and_the_hud_shows_the_gun()
         {
             press(KeyCode.Alpha2, 2);
             Assert.Equal(1, weapon.currentIndex);
@@ -273,7 +273,7 @@ namespace Com.Norvotec.BioRunner
         }
 
         [Fact]
-        public void J9_held_fire_hits_the_remote_player_at_the_fire_rate_and_shows_the_hit()
+        public void held_fire_hits_the_remote_player_at_the_fire_rate_and_shows_the_hit()
         {
             TakeDamageRecorder remote = SceneBuilder.remotePlayer.AddComponent<TakeDamageRecorder>();
             Assert.Equal(new[] { 20f, 20f, 20f }, hits(() => hold(11, KeyCode.Mouse0)));
@@ -287,7 +287,7 @@ namespace Com.Norvotec.BioRunner
         }
 
         [Fact]
-        public void J9_a_shot_at_the_floor_leaves_a_bullet_hole_for_five_seconds()
+        public void a_shot_at_the_floor_leaves_a_bullet_hole_for_five_seconds()
         {
             look(0f, -2f, 10);
             hold(1, KeyCode.Mouse0);
@@ -338,7 +338,7 @@ namespace Com.Norvotec.BioRunner
         }
 
         [Fact]
-        public void J10_reload_hides_the_model_and_fills_the_magazine_after_reload_speed()
+        public void reload_hides_the_model_and_fills_the_magazine_after_reload_speed()
         {
             hold(1, KeyCode.Mouse0);
             press(KeyCode.R, 1);
@@ -362,7 +362,7 @@ namespace Com.Norvotec.BioRunner
         }
 
         [Fact]
-        public void J11_aim_sprint_and_inspect_move_the_weapon_anchor_and_inspecting_blocks_fire()
+        public void aim_sprint_and_inspect_move_the_weapon_anchor_and_inspecting_blocks_fire()
         {
             bool at(string state) => near(model.transform.Find("States/" + state).localPosition, model.transform.Find("Anchor").localPosition);
             hold(60, KeyCode.Mouse1);
@@ -377,7 +377,7 @@ namespace Com.Norvotec.BioRunner
         }
 
         [Fact]
-        public void J12_a_shot_kicks_the_model_up_and_back_and_turns_the_recoil_camera_which_returns()
+        public void a_shot_kicks_the_model_up_and_back_and_turns_the_recoil_camera_which_returns()
         {
             hold(1, KeyCode.Mouse0);
             Assert.InRange(model.transform.localPosition.z, -0.1f, -0.09f);
@@ -393,7 +393,7 @@ namespace Com.Norvotec.BioRunner
         }
 
         [Fact]
-        public void J13_sway_turns_the_owners_model_against_the_mouse_and_less_when_aiming()
+        public void sway_turns_the_owners_model_against_the_mouse_and_less_when_aiming()
         {
             Input.SetMouse(1f, 0f);
             run(40);
