@@ -27,8 +27,8 @@ namespace Com.Norvotec.BioRunner
         }
     }
 
-    // the example's scene, driven by keys and mouse as the example drives it; one test a job, then the rules
-    public class JobTests
+    // the example's scene, driven by keys and mouse as the example drives it; one test a feature, then the rules
+    public class SceneTests
     {
         static Gun rifle => SceneBuilder.guns[0];
         static PlayerController me => SceneBuilder.localPlayer();
@@ -39,7 +39,7 @@ namespace Com.Norvotec.BioRunner
         static Transform hud(string path) => GameObject.Find("HUD").transform.Find(path);
         static Transform recoilCamera => me.transform.Find("Cameras/CameraRotation/CameraRecoil");
 
-        public JobTests()
+        public SceneTests()
         {
             SceneBuilder.Load();
             foreach (Gun gun in SceneBuilder.guns)
